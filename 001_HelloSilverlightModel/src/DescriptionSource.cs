@@ -8,7 +8,7 @@ namespace HelloSilverlight.Model
         public static string GetDescription(bool client)
         {
             return client
-                ? "The is the Silverlight runtime."
+                ? "This is the Silverlight runtime."
                 : "This is the server runtime.";
         }
     }

@@ -78,4 +78,15 @@ namespace Wintellect.Touch
 		public double VerticalChange { get; private set; }
 		public Orientation Direction { get; private set; }
 	}
+
+	public class DragCompletedGestureEventArgs : DragDeltaGestureEventArgs
+	{
+		/// <summary>
+		/// Shaped like a drag delta, with the drag's total change.
+		/// </summary>
+		internal DragCompletedGestureEventArgs(Point gestureOrigin, Point currentPosition, Point totalChange, Orientation direction)
+			: base(gestureOrigin, currentPosition, totalChange, direction)
+		{
+		}
+	}
 }

@@ -124,7 +124,7 @@ namespace Wintellect.Touch
             // After that it is dropped, and the next start creates a new one.
             if (this._currentGestureAction == null)
             {
-                this._currentGestureAction = new TouchGestureAction(this._listenedElement);
+                this._currentGestureAction = new TouchGestureAction(this._listenedElement) { Listener = this };
                 this._currentGestureAction.ActionCompleted += this.HandleCurrentGestureActionCompleted;
             }
 

@@ -33,6 +33,25 @@ namespace Wintellect.Touch
             }
         }
 
+        protected override void OnAttached()
+        {
+            base.OnAttached();
+
+            // An existing Manipulate2DBehavior is shared; a new one is added through the dispatcher.
+            var behaviors = Interaction.GetBehaviors(AssociatedObject);
+            _manipulationBehavior = behaviors.FirstOrDefault(x => x is Manipulate2DBehavior) as Manipulate2DBehavior;
+
+            if (_manipulationBehavior == null)
+            {
+                _manipulationBehavior = new Manipulate2DBehavior();
+                AssociatedObject.Dispatcher.BeginInvoke(() => behaviors.Add(_manipulationBehavior));
+            }
+
+            _manipulationBehavior.ManipulationStarted += this.OnManipulationStarted;
+            _manipulationBehavior.ManipulationDelta += this.OnManipulationDelta;
+            _manipulationBehavior.ManipulationCompleted += this.OnManipulationCompleted;
+        }
+
         protected override void OnDetaching()
         {
             base.OnDetaching();

@@ -1,0 +1,93 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Threading;
+using Silverlight;
+using Xunit;
+
+namespace Tests
+{
+    public class MefIntroTests
+    {
+        private static readonly string Site = Path.Combine(AppContext.BaseDirectory, "../../../../005_MEFIntro/bin/site");
+        private static readonly string[] Numbers = Enumerable.Range(0, 10).Select(i => i.ToString()).ToArray();
+
+        /// <summary>Starts the app from its site, or from a copy whose get.plugins holds the given text (null: none).</summary>
+        private static Application Start(string plugins = "")
+        {
+            var site = Site;
+            if (plugins != "")
+            {
+                site = Directory.CreateTempSubdirectory().FullName;
+                Directory.CreateDirectory(Path.Combine(site, "ClientBin"));
+                foreach (var file in Directory.GetFiles(Path.Combine(Site, "ClientBin")))
+                {
+                    File.Copy(file, Path.Combine(site, "ClientBin", Path.GetFileName(file)));
+                }
+                if (plugins != null)
+                {
+                    File.WriteAllText(Path.Combine(site, "get.plugins"), plugins);
+                }
+            }
+            var application = Host.Start(Path.Combine(site, "ClientBin", "MEFIntro.dll"));
+            Dispatcher.Run(100);
+            return application;
+        }
+
+        private static string[] Items(Application application)
+        {
+            return Host.Descendants(application.RootVisual).Where(e => e.GetType().Name == "DetailView")
+                .Select(view => Host.Descendants(view).OfType<TextBlock>().Single().Text).ToArray();
+        }
+
+        [Fact]
+        public void TheShellShowsTheWelcomeMessage()
+        {
+            var application = Start();
+
+            Assert.Equal("MainPage", application.RootVisual.GetType().Name);
+            Assert.Equal("Welcome to the MEF Intro!", Host.Descendants(application.RootVisual).OfType<TextBlock>().First().Text);
+        }
+
+        [Fact]
+        public void EachItemIsShownByItsOwnDetailView()
+        {
+            var application = Start();
+
+            Assert.Equal(Numbers, Items(application).Take(10));
+            var models = Host.Descendants(application.RootVisual).Where(e => e.GetType().Name == "DetailView")
+                .Select(view => ((FrameworkElement)view).DataContext).ToList();
+            Assert.All(models, model => Assert.Equal("DetailViewModel", model.GetType().Name));
+            Assert.Equal(models.Count, models.Distinct().Count());
+        }
+
+        [Fact]
+        public void ExtensionsNamedInGetPluginsJoinTheItemsAndBlankLinesAreSkipped()
+        {
+            Assert.Equal(Numbers.Concat(new[] { "This was exported." }), Items(Start()));
+            Assert.Equal(Numbers.Concat(new[] { "This was exported." }), Items(Start("\n\nMEFIntro.Extension.dll\n\n")));
+        }
+
+        [Fact]
+        public void AnUnhandledErrorIsReportedToThePageAndTheAppGoesOn()
+        {
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                var application = Start(null);
+
+                Assert.StartsWith("page script: throw new Error(\"Unhandled Error in Silverlight Application ", output.ToString());
+                Assert.Equal(Numbers, Items(application));
+                Assert.Equal("Welcome to the MEF Intro!", Host.Descendants(application.RootVisual).OfType<TextBlock>().First().Text);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+        }
+    }
+}
