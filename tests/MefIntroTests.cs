@@ -14,8 +14,13 @@ namespace Tests
         private static readonly string Site = Path.Combine(AppContext.BaseDirectory, "../../../../005_MEFIntro/bin/site");
         private static readonly string[] Numbers = Enumerable.Range(0, 10).Select(i => i.ToString()).ToArray();
 
-        /// <summary>Starts the app from its site, or from a copy whose get.plugins holds the given text (null: none).</summary>
-        private static Application Start(string plugins = "")
+        private string _printed;
+
+        /// <summary>
+        /// Starts the app from its site, or from a copy whose get.plugins holds the given text (null:
+        /// none), keeping what it prints.
+        /// </summary>
+        private Application Start(string plugins = "")
         {
             var site = Site;
             if (plugins != "")
@@ -31,9 +36,20 @@ namespace Tests
                     File.WriteAllText(Path.Combine(site, "get.plugins"), plugins);
                 }
             }
-            var application = Host.Start(Path.Combine(site, "ClientBin", "MEFIntro.dll"));
-            Dispatcher.Run(100);
-            return application;
+            var console = Console.Out;
+            var printed = new StringWriter();
+            Console.SetOut(printed);
+            try
+            {
+                var application = Host.Start(Path.Combine(site, "ClientBin", "MEFIntro.dll"));
+                Dispatcher.Run(100);
+                return application;
+            }
+            finally
+            {
+                Console.SetOut(console);
+                this._printed = printed.ToString();
+            }
         }
 
         private static string[] Items(Application application)
@@ -45,7 +61,7 @@ namespace Tests
         [Fact]
         public void TheShellShowsTheWelcomeMessage()
         {
-            var application = Start();
+            var application = this.Start();
 
             Assert.Equal("MainPage", application.RootVisual.GetType().Name);
             Assert.Equal("Welcome to the MEF Intro!", Host.Descendants(application.RootVisual).OfType<TextBlock>().First().Text);
@@ -54,7 +70,7 @@ namespace Tests
         [Fact]
         public void EachItemIsShownByItsOwnDetailView()
         {
-            var application = Start();
+            var application = this.Start();
 
             Assert.Equal(Numbers, Items(application).Take(10));
             var models = Host.Descendants(application.RootVisual).Where(e => e.GetType().Name == "DetailView")
@@ -66,28 +82,19 @@ namespace Tests
         [Fact]
         public void ExtensionsNamedInGetPluginsJoinTheItemsAndBlankLinesAreSkipped()
         {
-            Assert.Equal(Numbers.Concat(new[] { "This was exported." }), Items(Start()));
-            Assert.Equal(Numbers.Concat(new[] { "This was exported." }), Items(Start("\n\nMEFIntro.Extension.dll\n\n")));
+            Assert.Equal(Numbers.Concat(new[] { "This was exported." }), Items(this.Start()));
+            Assert.Equal(Numbers.Concat(new[] { "This was exported." }), Items(this.Start("\n\nMEFIntro.Extension.dll\n\n")));
+            Assert.Empty(this._printed);
         }
 
         [Fact]
         public void AnUnhandledErrorIsReportedToThePageAndTheAppGoesOn()
         {
-            var output = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(output);
-            try
-            {
-                var application = Start(null);
+            var application = this.Start(null);
 
-                Assert.StartsWith("page script: throw new Error(\"Unhandled Error in Silverlight Application ", output.ToString());
-                Assert.Equal(Numbers, Items(application));
-                Assert.Equal("Welcome to the MEF Intro!", Host.Descendants(application.RootVisual).OfType<TextBlock>().First().Text);
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
+            Assert.StartsWith("page script: throw new Error(\"Unhandled Error in Silverlight Application ", this._printed);
+            Assert.Equal(Numbers, Items(application));
+            Assert.Equal("Welcome to the MEF Intro!", Host.Descendants(application.RootVisual).OfType<TextBlock>().First().Text);
         }
     }
 }
