@@ -93,6 +93,18 @@ namespace Tests
             this._resizing.ClipToParent = true;
             Assert.Equal(new Rect(0, 0, 700, 200), ((RectangleGeometry)this._frame.Clip).Rect);
         }
+
+        [Fact]
+        public void LimitsTurnedOnBeforeTheFirstLoadedWaitForTheParent()
+        {
+            var photo = new Border { Width = 300, Height = 200 };
+            var resizing = new ElementResizingBehavior { LimitMinimumScaleToOriginalSize = false, LimitTranslationToParentBounds = false };
+            Interaction.GetBehaviors(photo).Add(resizing);
+            resizing.LimitMinimumScaleToOriginalSize = true;
+            resizing.LimitTranslationToParentBounds = true;
+
+            Assert.Equal(1, ((CompositeTransform)photo.RenderTransform).ScaleX);
+        }
     }
 
     public class GestureListenerTests

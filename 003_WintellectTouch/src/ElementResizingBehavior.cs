@@ -217,7 +217,8 @@ namespace Wintellect.Touch
         {
             // Turning the limit off leaves the current transform as it is. Turning it on clamps
             // right away, and translation is clamped again because the scale may have grown.
-            if (this.LimitMinimumScaleToOriginalSize)
+            // Before the first Loaded there is no parent to clamp against, as in OnManipulationDelta.
+            if (this.LimitMinimumScaleToOriginalSize && this._associatedObjectParent != null)
             {
                 var currentTransform = (CompositeTransform)this.AssociatedObject.RenderTransform;
 
@@ -251,11 +252,11 @@ namespace Wintellect.Touch
 
         /// <summary>
         /// Turning the limit off leaves the current translation unchanged; turning it on clamps it
-        /// straight away.
+        /// straight away, once the parent is known.
         /// </summary>
         private void OnLimitTranslationToParentBoundsChanged()
         {
-            if (this.LimitTranslationToParentBounds)
+            if (this.LimitTranslationToParentBounds && this._associatedObjectParent != null)
             {
                 var currentTransform = (CompositeTransform)this.AssociatedObject.RenderTransform;
 
