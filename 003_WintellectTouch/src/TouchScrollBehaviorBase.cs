@@ -104,7 +104,7 @@ namespace Wintellect.Touch
                 // The scroll runs later on the dispatcher, using the captured delta arguments.
                 scrollViewer.Dispatcher.BeginInvoke(() =>
                 {
-                    double newVerticalOffset;
+                    double newOffset;
                     if (_scrollDirection == Orientation.Vertical)
                     {
                         if (_usesVirtualStackPanel == true)
@@ -115,15 +115,15 @@ namespace Wintellect.Touch
                             var delta = e.Delta.TranslationY / scrollViewer.ActualHeight * scrollViewer.ViewportHeight;
 
                             // Kept within 0..ScrollableHeight.
-                            newVerticalOffset = Math.Min(scrollViewer.ScrollableHeight, Math.Max(0, scrollViewer.VerticalOffset - delta));
+                            newOffset = Math.Min(scrollViewer.ScrollableHeight, Math.Max(0, scrollViewer.VerticalOffset - delta));
                         }
                         else
                         {
                             // Pixel offsets: dragging down (positive Y) lowers the offset.
-                            newVerticalOffset = scrollViewer.VerticalOffset - e.Delta.TranslationY;
+                            newOffset = scrollViewer.VerticalOffset - e.Delta.TranslationY;
                         }
 
-                        scrollViewer.ScrollToVerticalOffset(newVerticalOffset);
+                        scrollViewer.ScrollToVerticalOffset(newOffset);
                     }
                     else
                     {
@@ -132,14 +132,14 @@ namespace Wintellect.Touch
                             // Same scaling as the vertical case, by ViewportWidth / ActualWidth.
                             var delta = e.Delta.TranslationX / scrollViewer.ActualWidth * scrollViewer.ViewportWidth;
 
-                            newVerticalOffset = Math.Min(scrollViewer.ScrollableWidth, Math.Max(0, scrollViewer.HorizontalOffset - delta));
+                            newOffset = Math.Min(scrollViewer.ScrollableWidth, Math.Max(0, scrollViewer.HorizontalOffset - delta));
                         }
                         else
                         {
-                            newVerticalOffset = scrollViewer.HorizontalOffset - e.Delta.TranslationX;
+                            newOffset = scrollViewer.HorizontalOffset - e.Delta.TranslationX;
                         }
 
-                        scrollViewer.ScrollToHorizontalOffset(newVerticalOffset);
+                        scrollViewer.ScrollToHorizontalOffset(newOffset);
                     }
 
                     scrollViewer.UpdateLayout();
