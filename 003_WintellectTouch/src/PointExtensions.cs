@@ -21,8 +21,7 @@ namespace Wintellect.Touch
         /// </summary>
         public static double Offset(this Point offset)
         {
-            var c = Math.Sqrt(Math.Pow(offset.X, 2) + Math.Pow(offset.Y, 2));
-            return c;
+            return Math.Sqrt(Math.Pow(offset.X, 2) + Math.Pow(offset.Y, 2));
         }
     }
 }
