@@ -151,17 +151,17 @@ namespace Wintellect.Touch
                     // The position is the origin plus the cumulative translation. For example,
                     // origin (100, 50) moved by (20, -10) gives (120, 40).
                     var position = new Point(
-                        (e.OriginX + e.Cumulative.TranslationX),
-                        (e.OriginY + e.Cumulative.TranslationY));
+                        e.OriginX + e.Cumulative.TranslationX,
+                        e.OriginY + e.Cumulative.TranslationY);
                     var change = new Point(e.Cumulative.TranslationX, e.Cumulative.TranslationY);
                     this._currentGestureAction.HandleSingleManipulationDelta(position, change);
                 }
                 else
                 {
                     var position = new Point(
-                        (e.OriginX + e.Cumulative.TranslationX),
-                        (e.OriginY + e.Cumulative.TranslationY));
-                    var change = new Point((e.Delta.ScaleX), (e.Delta.ScaleY));
+                        e.OriginX + e.Cumulative.TranslationX,
+                        e.OriginY + e.Cumulative.TranslationY);
+                    var change = new Point(e.Delta.ScaleX, e.Delta.ScaleY);
                     this._currentGestureAction.HandleMultipleManipulationDelta(position, change);
                 }
             }
@@ -176,8 +176,8 @@ namespace Wintellect.Touch
                 this._currentGestureAction.Release();
 
                 var finalPosition = new Point(
-                    (e.OriginX + e.Total.TranslationX),
-                    (e.OriginY + e.Total.TranslationY));
+                    e.OriginX + e.Total.TranslationX,
+                    e.OriginY + e.Total.TranslationY);
                 this._currentGestureAction.HandleManipulationCompleted(finalPosition);
             }
         }
