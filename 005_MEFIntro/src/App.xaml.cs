@@ -40,7 +40,7 @@ namespace MEFIntro
                     string[]
                         extensions = args.Result.Split(new string[] { Environment.NewLine },
                                      StringSplitOptions.RemoveEmptyEntries);
-                    foreach (DeploymentCatalog deployment in extensions.Select((@extension) => new DeploymentCatalog(@extension)))
+                    foreach (DeploymentCatalog deployment in extensions.Select(extension => new DeploymentCatalog(extension)))
                     {
                         // A package is added before its download starts so its parts reach the
                         // container through recomposition once they arrive.
