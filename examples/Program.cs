@@ -63,7 +63,7 @@ namespace Examples
             Finger(element, TouchAction.Up, 2, x + to / 2, y);
         }
 
-        /// <summary>J1: a DescriptionSetter puts the client text into WelcomeContainer.</summary>
+        /// <summary>A DescriptionSetter puts the client text into WelcomeContainer.</summary>
         private static void Hello()
         {
             var container = new WelcomeContainer { Description = "(the container's own text)" };
@@ -84,7 +84,7 @@ namespace Examples
             return resizing;
         }
 
-        /// <summary>J8: pinch and pan an element inside its parent.</summary>
+        /// <summary>Pinch and pan an element inside its parent.</summary>
         private static void Resize()
         {
             var photo = new Border { Width = 300, Height = 200 };
@@ -147,7 +147,7 @@ namespace Examples
             return listener;
         }
 
-        /// <summary>J9: tap, double tap, hold and drag on an element with a GestureListener.</summary>
+        /// <summary>Tap, double tap, hold and drag on an element with a GestureListener.</summary>
         private static void Gestures()
         {
             var pad = new Border { Width = 200, Height = 200, RenderTransform = new CompositeTransform { TranslateX = 100, TranslateY = 50 } };
@@ -198,7 +198,7 @@ namespace Examples
             return (ScrollViewer)list.FindName("ScrollViewer");
         }
 
-        /// <summary>J10: drag a ListBox (in items) and a ScrollViewer over a plain panel (in pixels).</summary>
+        /// <summary>Drag a ListBox (in items) and a ScrollViewer over a plain panel (in pixels).</summary>
         private static void Scroll()
         {
             ListBox list;
@@ -214,7 +214,7 @@ namespace Examples
             }
         }
 
-        /// <summary>J11: a TouchableComboBox's drop-down scrolls by touch and stays open on mouse-up.</summary>
+        /// <summary>A TouchableComboBox's drop-down scrolls by touch and stays open on mouse-up.</summary>
         private static void Combo()
         {
             var combo = new TouchableComboBox { Width = 200, Height = 100, ItemsSource = new[] { "red", "green", "blue" } };
@@ -241,7 +241,7 @@ namespace Examples
             return view;
         }
 
-        /// <summary>J12, J13: Save and Cancel on AdminView.</summary>
+        /// <summary>Save and Cancel on AdminView.</summary>
         private static void ToDo()
         {
             IEventAggregator eventAggregator;
